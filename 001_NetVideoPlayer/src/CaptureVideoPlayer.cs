@@ -84,6 +84,12 @@ namespace NetVideoPlayer
         unsafe void MyDeleteMediaType(_AMMediaType* pmt)
         {
                        
+            // Frees the format block and the struct, both task memory as DirectShow allocates them.
+            if (pmt == null)
+                return;
+            if (pmt->cbFormat != 0)
+                Marshal.FreeCoTaskMem((IntPtr)pmt->pbFormat);
+            Marshal.FreeCoTaskMem((IntPtr)pmt);
         }
         protected virtual void Dispose([In, MarshalAs(UnmanagedType.U1)] bool l)
         {

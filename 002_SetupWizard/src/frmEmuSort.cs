@@ -5,14 +5,6 @@ using System.Windows.Forms;
 
 namespace SetupWizard
 {
-    public enum EmuSortType
-    {
-        Name,
-        Emulator,
-        System,
-        Category,
-    }
-
     public class frmEmuSort : Form
     {
         private IContainer components;

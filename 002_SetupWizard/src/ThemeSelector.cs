@@ -1,0 +1,17 @@
+using System;
+
+namespace SetupWizard
+{
+    // Only what compiles for now: the issue "The remaining pages: themes, karaoke, thank-you,
+    // verify and print, DVD codec, config editor, launched tools, links" makes it real.
+    public class ThemeSelector : IDisposable
+    {
+        public ThemeSelector(int top)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -280,7 +280,7 @@ namespace SetupWizard
                 iniFile.WriteSingle("SetupWizard", "FontSize", (float)1);
                 iniFile.WriteString("SetupWizard", "Language", "en");
                 iniFile.WriteInteger("SetupWizard", "WizardMode", (int)default(WizardModes));
-                iniFile.WriteString("SetupWizard", "SectionArray", string.Empty);
+                iniFile.WriteString("SetupWizard", "CustomArray", string.Empty);
                 iniFile.WriteString("SetupWizard", "SearchArray", string.Empty);
                 iniFile.WriteString("SetupWizard", "SavePosition", "False");
                 iniFile.WriteInteger("SetupWizard", "SectionIndex", 0);
@@ -355,6 +355,9 @@ namespace SetupWizard
         {
             using (IniFile iniFile = new IniFile(Settings.Files.RalveRixIni))
             {
+                // The saved place replaces the centred start, which Mono would apply after Load.
+                if (iniFile.ReadString("SetupWizard", "WindowLocation") != null)
+                    Global.MainForm.StartPosition = FormStartPosition.Manual;
                 Global.MainForm.Size = iniFile.ReadSizeDefault("SetupWizard", "WindowSize", Global.MainForm.Size);      
                 Global.MainForm.Location = iniFile.ReadPointDefault("SetupWizard", "WindowLocation", Global.MainForm.Location);
                 // Window state is applied after size and location. When it is maximised, those

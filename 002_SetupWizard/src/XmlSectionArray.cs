@@ -25,7 +25,6 @@ namespace SetupWizard
         private List<XmlSection> m_shownArray = new List<XmlSection>();
         private int m_sectionIndex = 0;
         private XmlSection m_currentSection = null;
-        private List<Control> m_titleArray = new List<Control>();
         private bool m_hideExtras = false;
 
         public XmlSectionArray()
@@ -287,8 +286,7 @@ namespace SetupWizard
             Global.MainPanel.AutoScrollPosition = new Point(0, 0);
 
             int height;
-            m_titleArray = Controls.AddTitle(8, m_currentSection.Translation, m_currentSection.Description, true, out height);
-            foreach (Control ctrl in m_titleArray)
+            foreach (Control ctrl in Controls.AddTitle(8, m_currentSection.Translation, m_currentSection.Description, true, out height))
                 Global.MainPanel.Controls.Add(ctrl);
 
             m_currentSection.ShowSettings(8 + height);
@@ -308,9 +306,9 @@ namespace SetupWizard
             m_currentSection.Dispose();
             m_currentSection = null;
 
-            foreach (Control ctrl in m_titleArray)
-                ctrl.Dispose();
-            m_titleArray.Clear();
+            // The title and the controls that the page's helper classes added go too.
+            while (Global.MainPanel.Controls.Count > 0)
+                Global.MainPanel.Controls[0].Dispose();
         }
 
         private void GoToSection(int offset, bool fromStart)

@@ -450,7 +450,7 @@ namespace SetupWizard
                                     // default, as does any key the file lacks.
                                     foreach (XmlSetting xmlSetting in xmlSection.SettingArray)
                                         if (xmlSetting.IniSection == "TEXT") //Make sure no RANKS / CREDITS etc.
-                                            xmlSetting.Default = iniFile.ReadString(xmlSetting.IniSection, xmlSetting.IniName);
+                                            xmlSetting.Default = iniFile.ReadStringDefault(xmlSetting.IniSection, xmlSetting.IniName, xmlSetting.Default);
                                 }
                             }
                         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -21,7 +22,6 @@ namespace SetupWizard.Tests
         public static readonly string App = Application.StartupPath;
         public static readonly string Repo = FindRepo();
 
-        private Thread m_thread;
         private Exception m_error;
 
         private static string FindRepo()
@@ -66,24 +66,39 @@ namespace SetupWizard.Tests
         }
 
         /// <summary>
-        /// Starts the program with args on a thread of its own and waits for its first page.
+        /// All runs share one thread, as Mono's Windows Forms wants one thread for its windows.
+        /// </summary>
+        private static readonly BlockingCollection<Action> s_runs = new BlockingCollection<Action>();
+        private static readonly Thread s_thread = StartThread();
+        private readonly ManualResetEventSlim m_ended = new ManualResetEventSlim();
+
+        private static Thread StartThread()
+        {
+            Thread thread = new Thread(() => { foreach (Action run in s_runs.GetConsumingEnumerable()) run(); });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return thread;
+        }
+
+        /// <summary>
+        /// Starts the program with args and waits for its first page.
         /// </summary>
         public static Wizard Start(params string[] args)
         {
             Wizard wizard = new Wizard();
             Global.MainForm = null;
-            wizard.m_thread = new Thread(() =>
+            s_runs.Add(() =>
             {
                 try { Main(args); }
                 catch (Exception e) { wizard.m_error = e; }
+                wizard.m_ended.Set();
             });
-            wizard.m_thread.SetApartmentState(ApartmentState.STA);
-            wizard.m_thread.Start();
 
-            for (int i = 0; i < 600 && wizard.m_error == null; i++)
+            for (int i = 0; i < 600 && !wizard.m_ended.IsSet; i++)
             {
                 frmMain form = Global.MainForm;
-                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null))
+                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null && Global.MainPanel.FindForm() == form && Global.MainPanel.Controls.Count > 0))
                     return wizard;
                 Thread.Sleep(50);
             }
@@ -110,6 +125,33 @@ namespace SetupWizard.Tests
         /// </summary>
         public string Title => Do(() => Global.MainPanel.Controls[0].Text);
 
+        /// <summary>
+        /// Clicks Next until the page of that title shows.
+        /// </summary>
+        public void GoTo(string title)
+        {
+            for (int i = 0; i < 40 && Title != title; i++)
+                Click("butNext");
+            Assert.Equal(title, Title);
+        }
+
+        /// <summary>
+        /// Raises a control's event as the user's action does, e.g. "OnClick".
+        /// </summary>
+        public void Raise(Control control, string method = "OnClick") =>
+            Do(() => control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(control, new object[] { EventArgs.Empty }));
+
+        /// <summary>
+        /// Adds lines to a file of the laid installation before the start, e.g. "[SetupWizard]", "WizardMode=1".
+        /// </summary>
+        public static void Append(string file, params string[] lines) => File.AppendAllLines(Path.Combine(App, file), new[] { "" }.Concat(lines));
+
+        public static string Read(string file, string section, string key)
+        {
+            using (IniFile ini = new IniFile(Path.Combine(App, file)))
+                return ini.ReadString(section, key);
+        }
+
         public T Control<T>(string name) where T : Control =>
             Do(() => Global.MainPanel.Controls.OfType<T>().First(c => c.Name == name));
 
@@ -135,6 +177,8 @@ namespace SetupWizard.Tests
         {
             Form dialog = Dialog();
             Do(() => Find<Button>(dialog, button).PerformClick());
+            for (int i = 0; i < 200 && Do(() => !dialog.IsDisposed && dialog.Visible); i++)
+                Thread.Sleep(50);
         }
 
         public static T Find<T>(Control parent, string text) where T : Control
@@ -161,7 +205,7 @@ namespace SetupWizard.Tests
 
         public void Join()
         {
-            Assert.True(m_thread.Join(20000), "the wizard did not end");
+            Assert.True(m_ended.Wait(20000), "the wizard did not end");
             if (m_error != null)
                 throw m_error;
         }

@@ -116,7 +116,6 @@ namespace SetupWizard.Tests
             finally
             {
                 wizard.Close();
-                Settings.SetupWizard.ArcadeMode = false;
             }
             Assert.Null(Wizard.Read("CONFIG/RalveRix.ini", "SetupWizard", "WindowState"));
             Assert.Null(Wizard.Read("CONFIG/RalveRix.ini", "SetupWizard", "FontSize"));

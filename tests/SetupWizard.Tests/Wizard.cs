@@ -88,6 +88,10 @@ namespace SetupWizard.Tests
         {
             Wizard wizard = new Wizard();
             Global.MainForm = null;
+            // Each start of the program is a new process: the switches' settings start unset.
+            Settings.SetupWizard.HideExtras = Settings.SetupWizard.ArcadeMode = Settings.SetupWizard.EnableHTML = false;
+            Settings.SetupWizard.TextColor = System.Drawing.Color.Black;
+            Settings.SetupWizard.LinkColor = System.Drawing.Color.Blue;
             s_runs.Add(() =>
             {
                 try { Main(args); }
@@ -126,10 +130,11 @@ namespace SetupWizard.Tests
         public string Title => Do(() => Global.MainPanel.Controls[0].Text);
 
         /// <summary>
-        /// Clicks Next until the page of that title shows.
+        /// Clicks Home, then Next until the page of that title shows.
         /// </summary>
         public void GoTo(string title)
         {
+            Click("butHome");
             for (int i = 0; i < 40 && Title != title; i++)
                 Click("butNext");
             Assert.Equal(title, Title);

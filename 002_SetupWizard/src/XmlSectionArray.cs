@@ -311,6 +311,11 @@ namespace SetupWizard
             foreach (Control ctrl in m_titleArray)
                 ctrl.Dispose();
             m_titleArray.Clear();
+
+            // The helper pages (emulator list, downloads, verify...) leave their controls to the
+            // panel.
+            while (Global.MainPanel.Controls.Count > 0)
+                Global.MainPanel.Controls[0].Dispose();
         }
 
         private void GoToSection(int offset, bool fromStart)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -72,6 +73,7 @@ namespace SetupWizard.Tests
         {
             Wizard wizard = new Wizard();
             Global.MainForm = null;
+            Global.MainPanel = null;
             wizard.m_thread = new Thread(() =>
             {
                 try { Main(args); }
@@ -83,7 +85,11 @@ namespace SetupWizard.Tests
             for (int i = 0; i < 600 && wizard.m_error == null; i++)
             {
                 frmMain form = Global.MainForm;
-                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null))
+                // Mono may run an early Invoke on the caller's thread, or inside frmMain_Load while
+                // it shows controls: wait for the form's own loop.
+                if (form != null && form.IsHandleCreated && wizard.Do(() => Thread.CurrentThread == wizard.m_thread
+                    && form.Visible && Global.MainPanel != null
+                    && !new StackTrace().GetFrames().Any(f => f.GetMethod().Name == "frmMain_Load")))
                     return wizard;
                 Thread.Sleep(50);
             }

@@ -88,6 +88,7 @@ namespace SetupWizard.Tests
         {
             Wizard wizard = new Wizard();
             Global.MainForm = null;
+            Global.MainPanel = null;
             // Each start of the program is a new process: the switches' settings start unset.
             Settings.SetupWizard.HideExtras = Settings.SetupWizard.ArcadeMode = Settings.SetupWizard.EnableHTML = false;
             Settings.SetupWizard.TextColor = System.Drawing.Color.Black;
@@ -102,11 +103,25 @@ namespace SetupWizard.Tests
             for (int i = 0; i < 600 && !wizard.m_ended.IsSet; i++)
             {
                 frmMain form = Global.MainForm;
-                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null && Global.MainPanel.FindForm() == form && Global.MainPanel.Controls.Count > 0))
-                    return wizard;
+                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null))
+                    return wizard.Idle();
                 Thread.Sleep(50);
             }
             throw new Exception("the wizard did not start", wizard.m_error);
+        }
+
+        /// <summary>
+        /// Waits for the message loop to idle: Mono pumps messages while it maps windows, so the
+        /// form is visible before Load has ended.
+        /// </summary>
+        private Wizard Idle()
+        {
+            ManualResetEvent idle = new ManualResetEvent(false);
+            EventHandler onIdle = (sender, e) => idle.Set();
+            Application.Idle += onIdle;
+            Assert.True(idle.WaitOne(10000), "the wizard did not idle");
+            Application.Idle -= onIdle;
+            return this;
         }
 
         public T Do<T>(Func<T> func) => (T)Global.MainForm.Invoke(func);

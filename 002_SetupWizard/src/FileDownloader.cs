@@ -639,6 +639,13 @@ namespace SetupWizard
                     {
                         m_downloadFile.Dispose();
                     }
+
+                    // The page's controls go with it.
+                    foreach (Control ctrl in new Control[] { m_pathLabel, m_pathTextBox, m_pathButton, m_fileList, m_downloadButton, m_downloadLabel, m_progressBar })
+                    {
+                        if (ctrl != null)
+                            ctrl.Dispose();
+                    }
                 }
             }
             this.disposed = true;

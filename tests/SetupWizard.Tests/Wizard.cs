@@ -84,10 +84,24 @@ namespace SetupWizard.Tests
             {
                 frmMain form = Global.MainForm;
                 if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null))
-                    return wizard;
+                    return wizard.Idle();
                 Thread.Sleep(50);
             }
             throw new Exception("the wizard did not start", wizard.m_error);
+        }
+
+        /// <summary>
+        /// Waits for the message loop to idle: Mono pumps messages while it maps windows, so the
+        /// form is visible (and Global.MainPanel may be the last run's) before Load has ended.
+        /// </summary>
+        private Wizard Idle()
+        {
+            ManualResetEvent idle = new ManualResetEvent(false);
+            EventHandler onIdle = (sender, e) => idle.Set();
+            Application.Idle += onIdle;
+            Assert.True(idle.WaitOne(10000), "the wizard did not idle");
+            Application.Idle -= onIdle;
+            return this;
         }
 
         public T Do<T>(Func<T> func) => (T)Global.MainForm.Invoke(func);

@@ -415,12 +415,15 @@ namespace SetupWizard
                 CloseSection(true);
                 m_sectionIndex = i;
                 ShowSection();
+                Global.MainPanel.Refresh();
                 Application.DoEvents();
 
+                // The panel as the screen shows it, with the page's controls.
                 string name = string.Format("section{0}", i + 1);
                 using (Bitmap bitmap = new Bitmap(Global.MainPanel.Width, Global.MainPanel.Height))
                 {
-                    Global.MainPanel.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                        graphics.CopyFromScreen(Global.MainPanel.PointToScreen(Point.Empty), Point.Empty, bitmap.Size);
                     bitmap.Save(Path.Combine(folder, name + ".png"), ImageFormat.Png);
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -111,6 +112,45 @@ namespace SetupWizard.Tests
             Run(wizard => Assert.Equal(new[] { "Welcome", "Wizard Mode", "Custom Selection", "MAME", "Network", "Verify Setup", "Thank You" }, Pages(wizard)),
                 "-sections=\"MAME|Network\"");
             Run(wizard => Assert.Equal(new[] { "MAME", "Network" }, Pages(wizard)), "-sections=MAME|Network", "-hideextras");
+        }
+
+        [Fact]
+        public void SnapshotWritesAPagePerShownSectionAndAnIndex()
+        {
+            Wizard.Lay();
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "snapshot-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Run(wizard =>
+                {
+                    Assert.True(wizard.Do(() => wizard.Field<ToolStripButton>("butGenerateHTML").Visible));
+                    wizard.Post(() => wizard.Field<ToolStripButton>("butGenerateHTML").PerformClick());
+
+                    // The folder dialog: Personal, then the folder made for the test.
+                    Form dialog = wizard.Dialog();
+                    wizard.Do(() =>
+                    {
+                        TreeView tree = Wizard.Find<TreeView>(dialog, "");
+                        TreeNode personal = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Personal");
+                        personal.Expand();
+                        tree.SelectedNode = personal.Nodes.Cast<TreeNode>().First(n => n.Text == Path.GetFileName(folder));
+                    });
+                    wizard.Answer("OK");
+                    for (int i = 0; i < 200 && !File.Exists(Path.Combine(folder, "index.html")); i++)
+                        System.Threading.Thread.Sleep(50);
+                    Assert.Equal("Welcome", wizard.Title);
+                }, "-html");
+
+                string index = File.ReadAllText(Path.Combine(folder, "index.html"));
+                Assert.Contains("<a href=\"section7.html\">Keyboard</a>", index);
+                Assert.Contains("<dt>Exit Key</dt><dd>The key that leaves a running game.</dd>", File.ReadAllText(Path.Combine(folder, "section7.html")));
+                Assert.Equal(11, Directory.GetFiles(folder, "*.png").Length);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

@@ -48,7 +48,14 @@ namespace SetupWizard.Tests
             Assert.Equal(Path.Combine(mame, "roms"), wizard.Do(() => wizard.Control<TextBox>("ROM Folder").Text));
             Assert.Equal("C:\\Emulators\\Mame\\snap", wizard.Do(() => wizard.Control<TextBox>("Snapshot Folder").Text));
 
+            wizard.GoTo("Emulators");
+            Assert.Equal("Mame", wizard.Do(() => wizard.Control<ComboBox>("Database").Text));
+            Assert.Equal("Nintendo", wizard.Do(() => wizard.Control<ComboBox>("Logo").Text));
+            Choose(wizard, "Database", "");
+
             wizard.GoTo("Display");
+            string font = wizard.Do(() => (string)wizard.Control<ComboBox>("Menu Font").Items[1]);
+            Choose(wizard, "Menu Font", font);
             Assert.Equal("1024x768", wizard.Do(() => wizard.Control<ComboBox>("Resolution").Text));
             wizard.Do(() => wizard.Control<RadioButton>("Widescreen TV").Checked = true);
             Assert.Equal("1920x1080", wizard.Do(() => wizard.Control<ComboBox>("Resolution").Text));
@@ -71,6 +78,9 @@ namespace SetupWizard.Tests
             Assert.Equal("Wide", Wizard.Read(ini, "Display", "Preset"));
             Assert.Equal("1920x1080", Wizard.Read(ini, "Display", "Resolution"));
             Assert.Equal("128", Wizard.Read(ini, "Display", "MenuAlpha"));
+            Assert.Equal(font, Wizard.Read(ini, "Display", "MenuFont"));
+            Assert.Equal("back1.png", Wizard.Read(ini, "Display", "Background"));
+            Assert.Equal("", Wizard.Read(ini, "Emulator_1", "Database"));
             Assert.Equal("secret", Wizard.Read(ini, "Network", "ProxyPassword"));
         }
 

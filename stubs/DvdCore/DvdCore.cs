@@ -1,6 +1,9 @@
-// Only what compiles for now: a stand-in for the DVD engine (DvdCore), which the issue "The
-// remaining pages: themes, karaoke, thank-you, verify and print, DVD codec, config editor,
-// launched tools, links" makes a plain stand-in.
+// Stand-in for the DVD engine (DvdCore), outside code that RalveRix.GetDVDCodecs asks for the
+// installed DVD subpicture decoders. It holds only the two members that caller uses and reports
+// the decoders named in the environment variable DVDCORE_DECODERS, separated by '|'; none when the
+// variable is unset.
+using System;
+
 namespace DvdCore
 {
     public interface DvdEngine
@@ -11,14 +14,16 @@ namespace DvdCore
 
     public class DvdEngineClass : DvdEngine
     {
+        private string[] m_decoders = (Environment.GetEnvironmentVariable("DVDCORE_DECODERS") ?? "").Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+
         public int GetVideoSPDecoderCount()
         {
-            return 0;
+            return m_decoders.Length;
         }
 
         public string GetVideoSPDecoderName(int index)
         {
-            return null;
+            return m_decoders[index];
         }
     }
 }

@@ -83,7 +83,11 @@ namespace SetupWizard.Tests
             for (int i = 0; i < 600 && wizard.m_error == null; i++)
             {
                 frmMain form = Global.MainForm;
-                if (form != null && form.IsHandleCreated && wizard.Do(() => form.Visible && Global.MainPanel != null))
+                // Mono runs an Invoke on the calling thread while the form is still taking its
+                // handle, and on the form's thread also in the pumps nested in frmMain_Load: the
+                // first page is shown once the call comes from the form's loop alone.
+                if (form != null && form.IsHandleCreated && wizard.Do(() => Thread.CurrentThread == wizard.m_thread && form.Visible && Global.MainPanel != null
+                    && !new System.Diagnostics.StackTrace().ToString().Contains("frmMain_Load")))
                     return wizard;
                 Thread.Sleep(50);
             }

@@ -219,7 +219,9 @@ namespace SetupWizard.Tests
         /// </summary>
         public void Close()
         {
-            Post(() => Global.MainForm.Close());
+            // The form of this run: a close left queued must not close the next run's form.
+            frmMain form = Global.MainForm;
+            Post(() => form.Close());
             Join();
         }
 

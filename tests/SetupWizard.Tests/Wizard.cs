@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -65,21 +64,7 @@ namespace SetupWizard.Tests
             typeof(frmMain).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
         }
 
-        /// <summary>
-        /// All runs share one thread, as Mono's Windows Forms wants one thread for its windows.
-        /// </summary>
-        private static readonly BlockingCollection<Action> s_runs = new BlockingCollection<Action>();
-        private static readonly Thread s_thread = StartThread();
         private readonly ManualResetEventSlim m_ended = new ManualResetEventSlim();
-
-        private static Thread StartThread()
-        {
-            Thread thread = new Thread(() => { foreach (Action run in s_runs.GetConsumingEnumerable()) run(); });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            return thread;
-        }
 
         /// <summary>
         /// Starts the program with args and waits for its first page.
@@ -93,12 +78,14 @@ namespace SetupWizard.Tests
             Settings.SetupWizard.HideExtras = Settings.SetupWizard.ArcadeMode = Settings.SetupWizard.EnableHTML = false;
             Settings.SetupWizard.TextColor = System.Drawing.Color.Black;
             Settings.SetupWizard.LinkColor = System.Drawing.Color.Blue;
-            s_runs.Add(() =>
+            Thread thread = new Thread(() =>
             {
                 try { Main(args); }
                 catch (Exception e) { wizard.m_error = e; }
                 wizard.m_ended.Set();
             });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
 
             for (int i = 0; i < 600 && !wizard.m_ended.IsSet; i++)
             {
@@ -107,7 +94,7 @@ namespace SetupWizard.Tests
                     return wizard.Idle();
                 Thread.Sleep(50);
             }
-            throw new Exception("the wizard did not start", wizard.m_error);
+            throw new Exception("the wizard did not start; it ended: " + wizard.m_ended.IsSet, wizard.m_error);
         }
 
         /// <summary>

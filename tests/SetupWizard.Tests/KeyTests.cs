@@ -27,11 +27,10 @@ namespace SetupWizard.Tests
         /// </summary>
         private static string Capture(Wizard wizard, string setting, Action<Form> what)
         {
-            wizard.Post(() => wizard.Control<Button>(setting).PerformClick());
+            IAsyncResult click = wizard.Post(() => wizard.Control<Button>(setting).PerformClick());
             Form dialog = wizard.Dialog();
             wizard.Do(() => what(dialog));
-            for (int i = 0; i < 200 && wizard.Do(() => dialog.Visible); i++)
-                Thread.Sleep(50);
+            click.AsyncWaitHandle.WaitOne(10000);
             return wizard.Control<TextBox>(setting).Text;
         }
 

@@ -118,7 +118,9 @@ namespace SetupWizard.Tests
         /// <summary>
         /// Starts an action that opens a modal dialog, without waiting for it.
         /// </summary>
-        public void Post(Action action) => Global.MainForm.BeginInvoke(action);
+        public IAsyncResult Post(Action action) => m_post = Global.MainForm.BeginInvoke(action);
+
+        private IAsyncResult m_post;
 
         public T Field<T>(string name) => (T)typeof(frmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(Global.MainForm);
 
@@ -186,6 +188,9 @@ namespace SetupWizard.Tests
             Do(() => Find<Button>(dialog, button).PerformClick());
             for (int i = 0; i < 200 && Do(() => !dialog.IsDisposed && dialog.Visible); i++)
                 Thread.Sleep(50);
+            // Then the posted action goes on: it ends, or opens its next dialog.
+            for (int i = 0; i < 200 && !m_post.IsCompleted && Do(() => !Application.OpenForms.Cast<Form>().Any(f => f != Global.MainForm && f.Visible)); i++)
+                Thread.Sleep(20);
         }
 
         public static T Find<T>(Control parent, string text) where T : Control
@@ -206,9 +211,13 @@ namespace SetupWizard.Tests
         /// </summary>
         public void Close()
         {
-            // The form of this run: a close left queued must not close the next run's form.
+            // The form of this run; a close that Mono drops, say while a dialog ends, is asked again.
             frmMain form = Global.MainForm;
-            Post(() => form.Close());
+            for (int i = 0; i < 20 && !m_ended.Wait(i == 0 ? 0 : 1000); i++)
+            {
+                try { form.BeginInvoke(new Action(() => form.Close())); }
+                catch (InvalidOperationException) { }
+            }
             Join();
         }
 

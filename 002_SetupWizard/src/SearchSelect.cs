@@ -111,7 +111,8 @@ namespace SetupWizard
 
             foreach (string section in m_foundList)
             {
-                m_chkListBoxSection.Items.Add(m_translationArray[m_sectionList.IndexOf(section)], true);
+                int i = m_chkListBoxSection.Items.Add(m_translationArray[m_sectionList.IndexOf(section)]);
+                m_chkListBoxSection.SetItemChecked(i, true);
                 m_sectionArray.SearchArray.Add(section);
             }
         }

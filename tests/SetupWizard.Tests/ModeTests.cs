@@ -96,7 +96,7 @@ namespace SetupWizard.Tests
 
                 wizard.Do(() => wizard.Control<TextBox>("txtSearch").Text = "PROXY");
                 Click(wizard, "Search");
-                Assert.Equal(new object[] { "Network" }, wizard.Do(() => wizard.Control<CheckedListBox>("chkListBoxSection").Items.Cast<object>().ToArray()));
+                Assert.Equal(new object[] { "Network" }, wizard.Do(() => wizard.Control<CheckedListBox>("chkListBoxSection").CheckedItems.Cast<object>().ToArray()));
                 wizard.Click("butNext");
                 Assert.Equal("Network", wizard.Title);
             });

@@ -62,12 +62,10 @@ namespace SetupWizard
         }
 
         /// <summary>
-        /// Takes the label or link off the panel with the page.
+        /// Only marks the object as disposed; moving on clears the panel of its controls.
         /// </summary>
         private void Dispose(bool disposing)
         {
-            if (!m_disposed && disposing)
-                m_karaokeLabel.Dispose();
             m_disposed = true;
         }
 

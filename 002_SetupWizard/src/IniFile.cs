@@ -21,15 +21,16 @@ namespace SetupWizard
     }
 
     /// <summary>
-    /// An ini file held in memory. Section and key names match ignoring case, and file order is
-    /// kept. Writes change the copy in memory; Dispose writes the file back when it changed.
+    /// An ini file, read into memory when opened and by Reload. Section and key names match
+    /// ignoring case, and file order is kept. Each write reads the file as it is on disk, changes
+    /// that one key and writes the file back at once, as the Windows profile functions do, so
+    /// other programs' and other instances' changes to the file stay.
     /// </summary>
     public class IniFile : IDisposable
     {
         private string m_fileName;
         private List<string> m_sectionNames = new List<string>();
         private Dictionary<string, List<IniKeyNode>> m_sections = new Dictionary<string, List<IniKeyNode>>(StringComparer.OrdinalIgnoreCase);
-        private bool m_changed = false;
 
         public IniFile(string fileName)
         {
@@ -38,19 +39,25 @@ namespace SetupWizard
         }
 
         /// <summary>
-        /// Reads the file again, dropping changes not yet written. A missing file is an empty ini.
+        /// Reads the file again. A missing file is an empty ini.
         /// </summary>
         public void Reload()
         {
+            Parse(ReadLines());
+        }
+
+        private List<string> ReadLines()
+        {
+            return File.Exists(m_fileName) ? new List<string>(File.ReadAllLines(m_fileName)) : new List<string>();
+        }
+
+        private void Parse(List<string> lines)
+        {
             m_sectionNames.Clear();
             m_sections.Clear();
-            m_changed = false;
-
-            if (!File.Exists(m_fileName))
-                return;
 
             List<IniKeyNode> keys = null;
-            foreach (string rawLine in File.ReadAllLines(m_fileName))
+            foreach (string rawLine in lines)
             {
                 string line = rawLine.Trim();
 
@@ -187,22 +194,7 @@ namespace SetupWizard
 
         public void WriteString(string section, string key, string value)
         {
-            if (value == null)
-                value = string.Empty;
-
-            List<IniKeyNode> keys = GetSection(section, true);
-            IniKeyNode node = FindKey(keys, key);
-
-            if (node == null)
-            {
-                keys.Add(new IniKeyNode(key, value));
-                m_changed = true;
-            }
-            else if (node.Value != value)
-            {
-                node.Value = value;
-                m_changed = true;
-            }
+            Change(section, key, (value == null) ? string.Empty : value);
         }
 
         public void WriteBoolean(string section, string key, bool value)
@@ -232,16 +224,72 @@ namespace SetupWizard
 
         public void DeleteKey(string section, string key)
         {
-            List<IniKeyNode> keys = GetSection(section, false);
-            if (keys == null)
-                return;
+            Change(section, key, null);
+        }
 
-            IniKeyNode node = FindKey(keys, key);
-            if (node != null)
+        /// <summary>
+        /// Sets the key, or deletes it when value is null, in the file as it is on disk, and writes
+        /// the file back when that changed it; the copy in memory is then the file's. The key is
+        /// the first one of that name in the section, as Reload reads it; a new key goes after the
+        /// section's last key, a new section at the end.
+        /// </summary>
+        private void Change(string section, string key, string value)
+        {
+            List<string> lines = ReadLines();
+            bool inSection = false;
+            int keyLine = -1;
+            int insertAt = -1;
+
+            for (int i = 0; i < lines.Count && keyLine == -1; i++)
             {
-                keys.Remove(node);
-                m_changed = true;
+                string line = lines[i].Trim();
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    inSection = string.Equals(line.Substring(1, line.Length - 2).Trim(), section, StringComparison.OrdinalIgnoreCase);
+                    if (inSection)
+                        insertAt = i + 1;
+                    continue;
+                }
+
+                int pos = line.IndexOf('=');
+                if (!inSection || pos <= 0 || line.StartsWith(";"))
+                    continue;
+
+                insertAt = i + 1;
+                if (string.Equals(line.Substring(0, pos).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                    keyLine = i;
             }
+
+            bool changed = true;
+            if (keyLine != -1 && value == null)
+                lines.RemoveAt(keyLine);
+            else if (keyLine != -1)
+            {
+                string line = lines[keyLine].Trim();
+                int pos = line.IndexOf('=');
+                changed = line.Substring(pos + 1).Trim() != value;
+                lines[keyLine] = line.Substring(0, pos).Trim() + "=" + value;
+            }
+            else if (value == null)
+                changed = false;
+            else if (insertAt != -1)
+                lines.Insert(insertAt, key + "=" + value);
+            else
+            {
+                if (lines.Count > 0 && lines[lines.Count - 1].Trim().Length > 0)
+                    lines.Add(string.Empty);
+                lines.Add("[" + section + "]");
+                lines.Add(key + "=" + value);
+            }
+
+            if (changed)
+            {
+                string folder = Path.GetDirectoryName(m_fileName);
+                if (!string.IsNullOrEmpty(folder))
+                    Directory.CreateDirectory(folder);
+                File.WriteAllLines(m_fileName, lines.ToArray());
+            }
+            Parse(lines);
         }
 
         #endregion
@@ -280,28 +328,10 @@ namespace SetupWizard
         #endregion
 
         /// <summary>
-        /// Writes the file back when anything changed since it was read.
+        /// Nothing is left to write: each change reached the file when it was made.
         /// </summary>
         public void Dispose()
         {
-            if (!m_changed)
-                return;
-
-            List<string> lines = new List<string>();
-            foreach (string section in m_sectionNames)
-            {
-                if (lines.Count > 0)
-                    lines.Add(string.Empty);
-                lines.Add("[" + section + "]");
-                foreach (IniKeyNode node in m_sections[section])
-                    lines.Add(node.Key + "=" + node.Value);
-            }
-
-            string folder = Path.GetDirectoryName(m_fileName);
-            if (!string.IsNullOrEmpty(folder))
-                Directory.CreateDirectory(folder);
-            File.WriteAllLines(m_fileName, lines.ToArray());
-            m_changed = false;
         }
     }
 }

@@ -34,24 +34,23 @@ namespace SetupWizard.Tests
         }
 
         [Fact]
-        public void WritesBackOnDisposeOnlyWhenChangedKeepingOrder()
+        public void EachWriteReachesTheFileAtOnceChangingThatKeyOnly()
         {
-            string path = Write("; comment", "[B]", "x=1", "[A]", "y=2");
+            string path = Write("; comment", "[B]", "x=1", "w=0", "; note", "[A]", "y=2");
             using (IniFile ini = new IniFile(path))
-                ini.WriteString("b", "X", "1");
-            Assert.StartsWith("; comment", File.ReadAllText(path));
-
-            using (IniFile ini = new IniFile(path))
+            using (IniFile other = new IniFile(path))
             {
                 ini.WriteString("A", "z", "3");
-                ini.DeleteKey("B", "x");
+                // The other instance's copy is older; its write keeps z, and ini's keeps x.
+                other.WriteString("b", "X", "5");
+                ini.DeleteKey("B", "w");
+                Assert.Equal("5", ini.ReadString("B", "x"));
                 ini.WriteString("A", "y", "4");
+                other.WriteInteger("C", "n", 5);
                 ini.Reload();
-                ini.WriteInteger("C", "n", 5);
                 Assert.Equal(new[] { "B", "A", "C" }, ini.EnumerateSections());
-                Assert.Equal("1", ini.EnumerateSectionArray("B")[0].Value);
             }
-            Assert.Equal(new[] { "[B]", "x=1", "", "[A]", "y=2", "", "[C]", "n=5" }, File.ReadAllLines(path));
+            Assert.Equal(new[] { "; comment", "[B]", "x=5", "; note", "[A]", "y=4", "z=3", "", "[C]", "n=5" }, File.ReadAllLines(path));
         }
     }
 }

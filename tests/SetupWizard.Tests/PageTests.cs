@@ -200,20 +200,30 @@ namespace SetupWizard.Tests
         [Fact]
         public void LaunchFileRunsTheToolAndShowsTheValueItLeft()
         {
-            Wizard wizard = StartOn("Tools", true);
+            // An edit on an earlier page reaches the file when the page is left, and survives the
+            // reload after the tool.
+            Wizard wizard = StartOn("Network", true);
             try
             {
+                wizard.Do(() => wizard.Control<TextBox>("Proxy User").Text = "bob");
+                wizard.Click("butNext");
+                wizard.Click("butNext");
+                Assert.Equal("bob", Ini("Network", "ProxyUser"));
                 TextBox box = wizard.Control<TextBox>("Last Edited Config");
                 Assert.Equal("Mame", wizard.Do(() => box.Text));
 
                 wizard.Do(() => wizard.Control<Button>("Last Edited Config").PerformClick());
                 WaitFor(() => wizard.Do(() => box.Text) == "New");
+                wizard.Click("butBack");
+                wizard.Click("butBack");
+                Assert.Equal("bob", wizard.Do(() => wizard.Control<TextBox>("Proxy User").Text));
             }
             finally
             {
                 wizard.Close();
             }
             Assert.Equal("New", Ini("Tools", "LastConfig"));
+            Assert.Equal("bob", Ini("Network", "ProxyUser"));
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace SetupWizard
     /// <summary>
     /// The wizard's pages as CONFIG\SetupWizard_[code].xml defines them, and the moving between the
     /// ones the wizard mode shows. It opens RalveRix.ini and custominput.ini for the pages and
-    /// writes them back in Dispose.
+    /// releases them in Dispose.
     /// </summary>
     public class XmlSectionArray : IDisposable
     {
@@ -450,12 +450,14 @@ namespace SetupWizard
         #endregion
 
         /// <summary>
-        /// Removes the shown page, writes back RalveRix.ini and custominput.ini and releases them.
+        /// Saves as SaveSettings does, so pages built anew (a language change) start from what
+        /// this session did; then removes the shown page and releases RalveRix.ini and
+        /// custominput.ini.
         /// </summary>
         public void Dispose()
         {
             if (m_currentSection != null)
-                Settings.SetupWizard.SectionIndex = m_sectionIndex;
+                SaveSettings();
 
             CloseSection(false);
 

@@ -54,17 +54,33 @@ namespace SetupWizard.Tests
             LayGermanDefinition();
             Wizard.Append("CONFIG/RalveRix.ini", "[General]", "Language=German");
             File.WriteAllText(Wizard.Config("RalveRix.ini"), File.ReadAllText(Wizard.Config("RalveRix.ini")).Replace("Language=English", "Language=German"));
+            Wizard.Append("CONFIG/RalveRix.ini", "[SetupWizard]", "WizardMode=2", "CustomArray=Network");
 
             Wizard wizard = Wizard.Start();
             try
             {
                 Assert.Equal("Willkommen", wizard.Title);
 
+                // The session's work survives the reload: General ticked in place of the saved
+                // Network, and a name typed on it.
+                wizard.GoTo("Custom Selection");
+                wizard.Do(() =>
+                {
+                    CheckedListBox list = wizard.Control<CheckedListBox>("chkListBoxSection");
+                    list.SetItemChecked(list.Items.IndexOf("Network"), false);
+                    list.SetItemChecked(0, true);
+                    list.SetSelected(0, true);
+                });
+                wizard.Click("butNext");
+                wizard.Do(() => wizard.Control<TextBox>("Cabinet Name").Text = "Hall");
                 wizard.Do(() =>
                 {
                     ToolStripDropDownButton menu = wizard.Field<ToolStripDropDownButton>("butLanguage");
                     menu.DropDownItems.Cast<ToolStripItem>().First(item => item.Text == "English").PerformClick();
                 });
+                Assert.Equal("General", wizard.Title);
+                Assert.Equal("Hall", wizard.Do(() => wizard.Control<TextBox>("Cabinet Name").Text));
+                wizard.Click("butHome");
                 Assert.Equal("Welcome", wizard.Title);
             }
             finally
@@ -72,6 +88,7 @@ namespace SetupWizard.Tests
                 wizard.Close();
             }
             Assert.Equal("English", Wizard.Read("CONFIG/RalveRix.ini", "General", "Language"));
+            Assert.Equal("General", Wizard.Read("CONFIG/RalveRix.ini", "SetupWizard", "CustomArray"));
         }
 
         [Fact]

@@ -79,7 +79,7 @@ namespace SetupWizard {
     }
 
     /// <summary>
-    /// Only marks the object as disposed. The controls stay in the main panel and are not disposed.
+    /// Only marks the object as disposed. The page change (XmlSectionArray.CloseSection) disposes the controls.
     /// </summary>
     private void Dispose(bool disposing) {
       // Check to see if Dispose has already been called.

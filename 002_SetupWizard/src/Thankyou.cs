@@ -79,7 +79,8 @@ namespace SetupWizard {
     }
 
     /// <summary>
-    /// Only marks the object as disposed. The page change (XmlSectionArray.CloseSection) disposes the controls.
+    /// Only marks the object as disposed. The page change (XmlSectionArray.CloseSection) disposes
+    /// the controls.
     /// </summary>
     private void Dispose(bool disposing) {
       // Check to see if Dispose has already been called.

@@ -80,6 +80,8 @@ namespace SetupWizard
                     m_chkListBoxSection.SetItemChecked(i, true);
                 else
                     m_chkListBoxSection.SetItemChecked(i, false);            
+            // Added after the saved ticks are shown, for the same reason.
+            m_chkListBoxSection.ItemCheck += new ItemCheckEventHandler(CheckedListBox_ItemCheck);
         }
 
         #endregion
@@ -165,6 +167,14 @@ namespace SetupWizard
             for (int i = 0; i < m_chkListBoxSection.Items.Count; i++)
                 if (m_chkListBoxSection.GetItemChecked(i))                    
                     m_sectionArray.CustomArray.Add(m_sectionList[i]);            
+        }
+
+        void CheckedListBox_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            // The space key, or a click on the item already selected, changes a tick without
+            // SelectedIndexChanged. ItemCheck comes before the box changes, so the list is rebuilt
+            // once it has.
+            m_chkListBoxSection.BeginInvoke(new EventHandler(CheckedListBox_SelectedIndexChanged), sender, e);
         }
 
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -75,7 +76,9 @@ namespace SetupWizard.Tests
                 wizard.GoTo("Custom Selection");
                 Click(wizard, "Clear All");
                 list = wizard.Control<CheckedListBox>("chkListBoxSection");
-                wizard.Do(() => { list.SetItemChecked(1, true); list.SetSelected(1, true); });
+                // Selected, then ticked with the space key.
+                wizard.Do(() => list.SetSelected(1, true));
+                wizard.Do(() => typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new KeyPressEventArgs(' ') }));
                 Assert.Equal(new[] { "Welcome", "Wizard Mode", "Custom Selection", "Paths (Emulators)", "Paths (Media)", "Verify Setup", "Thank You" }, Pages(wizard));
             });
             Assert.Equal("Paths", Wizard.Read("CONFIG/RalveRix.ini", "SetupWizard", "CustomArray"));

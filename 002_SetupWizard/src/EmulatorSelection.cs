@@ -523,8 +523,8 @@ namespace SetupWizard
         }
         /// <summary>
         /// Sorting takes three stages in order: the first pass saves and clears the slots with a
-        /// sort value, the comparer orders them, and the second pass writes them back packed from
-        /// slot 1. Group, database and custom-menu references are renumbered only after all the ini
+        /// sort value or a name, the comparer orders them, and the second pass writes them back
+        /// packed from slot 1. Group, database and custom-menu references are renumbered only after all the ini
         /// sections have moved, and the list is then rebuilt from the file.
         /// </summary>
         private void butSort_Click(object sender, EventArgs e)
@@ -615,6 +615,7 @@ namespace SetupWizard
                 // Save to file
                 if (saveDialog.ShowDialog() == DialogResult.OK)
                     File.WriteAllLines(saveDialog.FileName, lineArray.ToArray());
+                saveDialog.Dispose();
             }
         }
         #endregion
@@ -719,10 +720,10 @@ namespace SetupWizard
             UpdateEmulator(emuIndex);
         }
         /// <summary>
-        /// First sort pass over all 255 slots. A slot with a non-empty value for the chosen field
-        /// has its value and index recorded, its keys copied into m_iniArray, and its section
-        /// cleared. A slot whose field is empty or missing is skipped, and m_iniArray stays null at
-        /// that index.
+        /// First sort pass over all 255 slots. A slot with a non-empty value for the chosen field,
+        /// or with a StartPageName, has its value (empty when missing) and index recorded, its keys
+        /// copied into m_iniArray, and its section cleared. Other slots are skipped, and m_iniArray
+        /// stays null at that index.
         /// </summary>
         private void OnUpdateLoopSort1(int loopValue, int loopCount)
         {
@@ -749,11 +750,11 @@ namespace SetupWizard
                     break;
             }
 
-            // Only slots that were read and saved are cleared here. This is why OnUpdateLoopSort2
-            // can later rewrite slots without losing data.
-            if (!String.IsNullOrEmpty(emuValue))
+            // Only slots that were read and saved are cleared here. A named slot without the field
+            // is saved too, as OnUpdateLoopSort2 rewrites the slots from the first on.
+            if (!String.IsNullOrEmpty(emuValue) || !String.IsNullOrEmpty(Global.RalveRixIniFile.ReadString(emuSection, "StartPageName")))
             {
-                m_emuSortArray.Add(new EmuSort(emuValue, loopValue));
+                m_emuSortArray.Add(new EmuSort(emuValue ?? String.Empty, loopValue));
                 m_iniArray[loopValue] = Global.RalveRixIniFile.EnumerateSectionArray(emuSection);
                 ClearEmulator(emuSection);
             }
@@ -897,8 +898,8 @@ namespace SetupWizard
             #endregion
         }
         /// <summary>
-        /// Null entries sort first. EmuValue is never null or empty for entries added by
-        /// OnUpdateLoopSort1, because those values are filtered before being added.
+        /// Null entries sort first. EmuValue is never null for entries added by OnUpdateLoopSort1;
+        /// it is empty for a slot without the field, which sorts before the others.
         /// </summary>
         private class EmuSortComparer : IComparer<EmuSort>
         {

@@ -170,17 +170,28 @@ namespace SetupWizard.Tests
         {
             Run("Emulator Selection", wizard =>
             {
-                Press(wizard, "butSort");
-                Form sort = wizard.Dialog();
-                wizard.Do(() => Wizard.Find<RadioButton>(sort, "Emulator").Checked = true);
-                wizard.Answer("OK");
+                Action<string> sortBy = by =>
+                {
+                    Press(wizard, "butSort");
+                    Form sort = wizard.Dialog();
+                    wizard.Do(() => Wizard.Find<RadioButton>(sort, by).Checked = true);
+                    wizard.Answer("OK");
+                };
+                sortBy("Emulator");
                 Until(wizard, () => Names(wizard, 5).SequenceEqual(new[] { "Mega Drive", "Arcade", "NES", "Amiga", "" }));
                 Assert.Equal("", Names(wizard, 9)[8]);
+                Assert.Equal("2231", EmuNumbers());
+                using (IniFile ini = Ini("RalveRix.ini"))
+                    Assert.Equal("2;3", ini.ReadString("EmulatorGroup_1", "Emulators"));
+                Assert.Equal("2 1", Menu());
+
+                // Amiga, first by name, has no Category: it is kept, and sorted first.
+                sortBy("Name");
+                Until(wizard, () => Names(wizard, 5).SequenceEqual(new[] { "Amiga", "Arcade", "Mega Drive", "NES", "" }));
+                sortBy("Category");
+                Until(wizard, () => Names(wizard, 2).SequenceEqual(new[] { "Amiga", "Arcade" }));
+                Assert.Equal(new[] { "", "Mega Drive", "NES" }, Names(wizard, 5).Skip(2).OrderBy(n => n).ToArray());
             });
-            Assert.Equal("2231", EmuNumbers());
-            using (IniFile ini = Ini("RalveRix.ini"))
-                Assert.Equal("2;3", ini.ReadString("EmulatorGroup_1", "Emulators"));
-            Assert.Equal("2 1", Menu());
         }
 
         [Fact]

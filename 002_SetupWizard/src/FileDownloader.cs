@@ -271,6 +271,8 @@ namespace SetupWizard
 
         private string GetFileNameFromURL(string url)
         {
+            // The query and a closing '/' are no part of the file's name.
+            url = url.Split('?')[0].TrimEnd('/');
             return url.Substring(url.LastIndexOf("/") + 1);
         }
 
@@ -317,7 +319,8 @@ namespace SetupWizard
 
             m_fileList.Items[m_downloadIndex].Checked = false;
 
-            m_checkList[m_downloadIndex] = true;
+            // Only an item that downloaded and launched without an error counts as done.
+            m_checkList[m_downloadIndex] = m_downloadFile.ErrorMessage == null && m_downloadError == "";
 
             m_progressBar.Value = 0;
 
@@ -390,7 +393,7 @@ namespace SetupWizard
 
                 case DownloadStatus.LaunchError:
 
-                    m_downloadLabel.Text = m_downloadFile.ErrorMessage;
+                    m_downloadLabel.Text = m_downloadError;
 
                     break;
 
@@ -440,6 +443,8 @@ namespace SetupWizard
 
             if (!LaunchFile(Path.Combine(Path.GetTempPath(), m_fileName)))
             {
+                DisplayStatus();
+
                 m_progressBar.Value = 0;
 
                 DownloadNextFile();
@@ -450,7 +455,12 @@ namespace SetupWizard
         {
             Process process = (Process)sender;
             process.Close();
-            m_downloadStatus = DownloadStatus.LaunchFinished;
+            // Exited comes on another thread; the next download starts on the form's.
+            Global.MainForm.BeginInvoke(new MethodInvoker(delegate
+            {
+                m_downloadStatus = DownloadStatus.LaunchFinished;
+                ActionDownloadStatus();
+            }));
         }
 
         private bool LaunchFile(string fileName)

@@ -159,7 +159,8 @@ namespace SetupWizard.Tests
                     wizard.Post(() => wizard.Control<Button>("DownloadButton").PerformClick());
                     Answer(wizard, "Import", form => Assert.Contains("404", wizard.Control<Label>("DownloadLabel").Text));
                     Answer(wizard, "Import", Press("Yes"));
-                    foreach (EmuProfile profile in profiles)
+                    // The failed one is not imported.
+                    foreach (EmuProfile profile in profiles.Take(profiles.Count - 1))
                         Answer(wizard, "Overwrite", Press("Yes"));
                     Until(() => wizard.Do(() => Application.OpenForms.Count == 1));
                 }
@@ -211,25 +212,36 @@ namespace SetupWizard.Tests
         }
 
         [Fact]
-        public void ThemeDownloadUnpacksTheTickedThemesIntoThemes()
+        public void ThemeDownloadUnpacksTheTickedThemesIntoThemesAndRunsAProgramBeforeTheNext()
         {
             using (Server server = new Server())
             {
-                server.Files["themes/RetroBlue.7z"] = Archive("RetroBlue/Theme.ini");
+                server.Files["themes/NeonNights.7z"] = Archive("NeonNights/Theme.ini");
+                // A program listed first: the config editor stand-in, which exits at once.
+                server.Files["themes/Setup.exe"] = File.ReadAllBytes(Path.Combine(Wizard.App, "AdvancedConfigEditor.exe"));
+                string config = Path.Combine(Path.GetTempPath(), "CONFIG");
                 Wizard wizard = Start(server, 1);
                 try
                 {
+                    wizard.Do(() => wizard.Sections.SectionArray.First(s => s.Name == "Theme Download").SettingArray[0].OptionArray[0].Url = server.Url + "themes/Setup.exe");
                     GoTo(wizard, "Theme Download");
-                    wizard.Do(() => wizard.Control<ListView>("EmulatorList").Items[0].Checked = true);
+                    wizard.Do(() =>
+                    {
+                        wizard.Control<ListView>("EmulatorList").Items[0].Checked = true;
+                        wizard.Control<ListView>("EmulatorList").Items[1].Checked = true;
+                    });
                     wizard.Do(() => wizard.Control<Button>("DownloadButton").PerformClick());
                     Until(() => wizard.Do(() => wizard.Control<Button>("DownloadButton").Text == "Download"));
                 }
                 finally
                 {
                     wizard.Close();
+                    // What the program left beside itself in the temporary folder.
+                    if (Directory.Exists(config))
+                        Directory.Delete(config, true);
                 }
 
-                Assert.True(File.Exists(Path.Combine(Wizard.App, "THEMES", "RetroBlue", "Theme.ini")));
+                Assert.True(File.Exists(Path.Combine(Wizard.App, "THEMES", "NeonNights", "Theme.ini")));
             }
         }
 

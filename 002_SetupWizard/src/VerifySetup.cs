@@ -402,11 +402,13 @@ namespace SetupWizard
 
         private void CheckPathExists(string name, string path)
         {
-            // Unset paths are not reported.
+            // Unset paths are not reported. Set ones are normalised as CheckFileCount does.
             if (string.IsNullOrEmpty(path))
             {
                 return;
             }
+
+            path = RalveRix.FixFileName(path);
 
             if (!Directory.Exists(path))
             {

@@ -128,11 +128,14 @@ namespace SetupWizard.Tests
             Wizard wizard = StartOn("Verify Setup");
             try
             {
+                // A folder given in the program's own, which exists and holds files.
+                wizard.Do(() => Global.RalveRixIniFile.WriteString("Paths", "VideoPath", "[APP]\\THEMES"));
                 wizard.Do(() => wizard.Control<Button>("butVerify").PerformClick());
                 RichTextBox box = wizard.Do(() => Global.MainPanel.Controls.OfType<RichTextBox>().Single());
                 string text = wizard.Do(() => box.Text);
                 Assert.Contains("Verifying Emulator 3: Mega Drive...", text);
                 Assert.DoesNotContain("\"Nintendo\"", text);
+                Assert.DoesNotContain("Videos Folder", text);
                 Assert.EndsWith("Finished!", text.TrimEnd());
                 foreach (string missing in new[] { "Emulators Folder: \"C:\\Emulators\" does not exist.", "7-Zip Program: \"7za.exe\" does not exist.", "Logo: \"Sega\" does not exist." })
                     Assert.Equal(Color.Red.ToArgb(), wizard.Do(() =>

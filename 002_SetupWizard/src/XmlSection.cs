@@ -1233,9 +1233,9 @@ namespace SetupWizard
                 foreach (XmlSetting setting in SettingArray)
                 {
                     // The selector combo's own setting is excluded. Its value is the index itself,
-                    // not an ini entry.
-                    if (setting != combobox.Tag && setting.IniValueChanged())
-                        Global.RalveRixIniFile.WriteString(setting.IniSection, setting.IniName, setting.IniValue);
+                    // not an ini entry. The others are written as SaveIniValues writes them.
+                    if (setting != combobox.Tag && setting.IniSection != null && !IsRegistryKey(setting) && setting.IniValueChanged())
+                        (IsKeyboardInput(setting) ? Global.KeyboardIniFile : Global.RalveRixIniFile).WriteString(setting.IniSection, setting.IniName, setting.IniValue);
                 }
             }
 
@@ -1247,13 +1247,13 @@ namespace SetupWizard
             {
                 if (setting != combobox.Tag)
                 {
-                    if (setting.IniSection != null && setting.IniName != null)
+                    if (setting.IniSection != null && setting.IniName != null && !IsRegistryKey(setting))
                     {
                         // FixSectionNames rewrites IniSection to match the new index. Because of
                         // this, the write-back above must run before this line or the edits would
                         // land in the wrong section.
                         RalveRix.FixSectionNames(setting, index);
-                        setting.IniDefault = Global.RalveRixIniFile.ReadString(setting.IniSection, setting.IniName);
+                        setting.IniDefault = (IsKeyboardInput(setting) ? Global.KeyboardIniFile : Global.RalveRixIniFile).ReadString(setting.IniSection, setting.IniName);
                     }
 
                     ProcessCustomSetting(setting);
@@ -1433,6 +1433,9 @@ namespace SetupWizard
 
         private void Language_CheckedChanged(object sender, EventArgs e)
         {
+            // The button being unchecked raises this too, before the new language is set.
+            if (!((RadioButton)sender).Checked)
+                return;
             RadioButton_CheckedChanged(sender, e);
             // Values are saved before the wizard definition is reloaded, because reloading
             // rebuilds the pages and discards this page's state.
@@ -1653,11 +1656,11 @@ namespace SetupWizard
 
         /// <summary>
         /// Ini files are reloaded before the text box is refreshed, so values the launched program
-        /// wrote are picked up. The update is marshalled to the UI thread.
+        /// wrote are picked up. Both are marshalled to the UI thread, which also uses the files.
         /// </summary>
         private void LaunchFile_Exited(object sender, EventArgs e)
         {
-            RefreshIniFiles();
+            Global.MainForm.BeginInvoke(new LaunchFileTextBoxDelegate(RefreshIniFiles));
             Global.MainForm.BeginInvoke(new LaunchFileTextBoxDelegate(UpdateLaunchFileTextBox));
         }
 

@@ -134,16 +134,16 @@ namespace SetupWizard
         /// <summary>
         /// Recursive, returns names only. Extensions must match exactly, including the dot and
         /// letter case: ".zip" matches "a.zip" but not "a.ZIP". The result is unsorted, so the same
-        /// name in two folders appears twice. A subfolder that fails keeps what it gathered before
-        /// the failure.
+        /// name in two folders appears twice. A folder that cannot be read adds nothing, and the
+        /// rest of the tree is still gathered.
         /// </summary>
         public static List<string> GetFiles(string folder, string[] extArray)
         {
             List<string> fileArray = new List<string>();
             DirectoryInfo di = new DirectoryInfo(folder);           
-            FileInfo[] fi = di.GetFiles();
             try
             {
+                FileInfo[] fi = di.GetFiles();
                 DirectoryInfo[] d = di.GetDirectories();
                 foreach (DirectoryInfo newdi in d)
                     fileArray.AddRange(GetFiles(newdi.FullName, extArray));

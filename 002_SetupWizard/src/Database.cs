@@ -24,6 +24,11 @@ namespace SetupWizard
         {
             m_connection.Open();
 
+            // Both passes are kept only when every update succeeds, so no record is left at its
+            // temporary number (10000 added).
+            SQLiteTransaction transaction = m_connection.BeginTransaction();
+            bool success = true;
+
             List<string> fieldArray = new List<string>();
             List<string> valueArray = new List<string>();
 
@@ -36,7 +41,7 @@ namespace SetupWizard
 
                 valueArray.Add((destArray[i] + 10000).ToString());
 
-                DB_UpdateOLEDBRecord(m_connection, "DATA", fieldArray, valueArray, "EmuNumber=" + srcArray[i]);
+                success &= DB_UpdateOLEDBRecord(m_connection, "DATA", fieldArray, valueArray, "EmuNumber=" + srcArray[i]);
             }
 
             // and change the dest emunumber from 1000x to x
@@ -46,8 +51,13 @@ namespace SetupWizard
 
                 valueArray.Add(destArray[i].ToString());
 
-                DB_UpdateOLEDBRecord(m_connection, "DATA", fieldArray, valueArray, "EmuNumber=" + (destArray[i] + 10000));
+                success &= DB_UpdateOLEDBRecord(m_connection, "DATA", fieldArray, valueArray, "EmuNumber=" + (destArray[i] + 10000));
             }
+
+            if (success)
+                transaction.Commit();
+            else
+                transaction.Rollback();
 
             m_connection.Close();
         }
@@ -109,6 +119,7 @@ namespace SetupWizard
             }
             catch
             {
+                myCommand.Dispose();
             }
 
             return false;

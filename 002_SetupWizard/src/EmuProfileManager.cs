@@ -77,8 +77,8 @@ namespace SetupWizard
         string emulator = Global.RalveRixIniFile.ReadString(section, "Emulator");
 
         // A matching StartPageName is enough on its own. If two profiles share a page name, the
-        // first one found wins.
-        if (emuProfile.StartPageName == startPageName)
+        // first one found wins. A profile without one matches no slot by it.
+        if (!String.IsNullOrEmpty(emuProfile.StartPageName) && emuProfile.StartPageName == startPageName)
         {
           emuIndex = i;
           return true;
@@ -221,9 +221,8 @@ namespace SetupWizard
         }
       }
 
-      // Every path through the copy returns false, so the return value does not show whether the
-      // copy happened.
-      return false;
+      // A declined overwrite returns false above; here the copy is done.
+      return true;
     }
 
     public static void ShowDefaultPathDialog()

@@ -445,6 +445,7 @@ namespace SetupWizard
             {
                 fonts.Add(fontFamilies[i].Name);
             }
+            installedFonts.Dispose();
             return fonts.ToArray();
         }
 

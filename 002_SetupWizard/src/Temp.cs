@@ -205,12 +205,13 @@ internal class Convert
   public static string GetMyVideoFolder()
   {
     Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
-    // CreateSubKey opens the key for writing and creates it when absent; the key is not closed
-    // here.
+    // CreateSubKey opens the key for writing and creates it when absent; it is closed once read.
     currentUser = currentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders");
     string defaultValue = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "My Videos");
     // Falls back to "My Videos" under the Personal folder when the value is missing.
-    return (string)currentUser.GetValue("My Video", defaultValue);
+    string folder = (string)currentUser.GetValue("My Video", defaultValue);
+    currentUser.Close();
+    return folder;
   }
 
   public static Microsoft.Win32.RegistryKey GetRegistryKey(string registryKey, string subKey, bool writeable)

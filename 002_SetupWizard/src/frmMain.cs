@@ -645,6 +645,7 @@ namespace SetupWizard
             FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
             if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
                     SectionArray.GenerateHTML(folderBrowserDialog.SelectedPath);
+            folderBrowserDialog.Dispose();
 
         }
         #endregion

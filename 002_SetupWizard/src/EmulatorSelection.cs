@@ -285,9 +285,10 @@ namespace SetupWizard
             // Set Checkbox
             m_lvwEmulators.Items[emuIndex].Checked = Convert.StrToBool(strEnabled);
 
-            // Reset and set items
+            // Reset and set items. AddRange skips a null, so a missing key is given as empty to
+            // keep the later values in their columns.
             m_lvwEmulators.Items[emuIndex].SubItems.Clear();
-            m_lvwEmulators.Items[emuIndex].SubItems.AddRange(new string[] {
+            m_lvwEmulators.Items[emuIndex].SubItems.AddRange(Array.ConvertAll(new string[] {
                     strStartPageName, 
                     strSystem, 
                     strCategory, 
@@ -296,7 +297,7 @@ namespace SetupWizard
                     strRating,
                     strRequiredFiles,
                     strWebsite,
-                    strInfo});
+                    strInfo}, s => s ?? String.Empty));
             m_lvwEmulators.Items[emuIndex].Text = (emuIndex + 1).ToString();
         }
 

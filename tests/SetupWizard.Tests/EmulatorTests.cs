@@ -100,6 +100,8 @@ namespace SetupWizard.Tests
             {
                 Assert.Equal(255, wizard.Do(() => Emus(wizard).Items.Count));
                 Assert.Equal(new[] { "Arcade", "NES", "Mega Drive", "" }, Names(wizard, 4));
+                // Amiga has no System or Category; its Emulator stays in its column.
+                Assert.Equal("WinUAE", wizard.Do(() => Emus(wizard).Items[8].SubItems[4].Text));
                 Assert.Equal(new[] { "Fusion", "Mame", "Nestopia" }, wizard.Do(() => Profiles(wizard).Select(i => i.Text).OrderBy(s => s).ToArray()));
             });
         }

@@ -73,6 +73,7 @@ namespace SetupWizard
                 if (m_sectionList.Contains(section))
                     m_foundList.Add(section);
             ShowFound();
+            m_chkListBoxSection.ItemCheck += new ItemCheckEventHandler(CheckedListBox_ItemCheck);
         }
 
         #endregion
@@ -149,6 +150,12 @@ namespace SetupWizard
             for (int i = 0; i < m_chkListBoxSection.Items.Count; i++)
                 if (m_chkListBoxSection.GetItemChecked(i))
                     m_sectionArray.SearchArray.Add(m_foundList[i]);
+        }
+
+        void CheckedListBox_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            // A tick changed without SelectedIndexChanged (the space key), as CustomSelect does.
+            m_chkListBoxSection.BeginInvoke(new EventHandler(CheckedListBox_SelectedIndexChanged), sender, e);
         }
 
         #endregion

@@ -171,9 +171,8 @@ namespace SetupWizard
 
         void CheckedListBox_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            // The space key, or a click on the item already selected, changes a tick without
-            // SelectedIndexChanged. ItemCheck comes before the box changes, so the list is rebuilt
-            // once it has.
+            // A tick changed from the keyboard (the space key) raises no SelectedIndexChanged.
+            // ItemCheck comes before the box changes, so the list is rebuilt once it has.
             m_chkListBoxSection.BeginInvoke(new EventHandler(CheckedListBox_SelectedIndexChanged), sender, e);
         }
 

@@ -525,8 +525,8 @@ namespace SetupWizard
         /// <summary>
         /// Sorting takes three stages in order: the first pass saves and clears the slots with a
         /// sort value or a name, the comparer orders them, and the second pass writes them back
-        /// packed from slot 1. Group, database and custom-menu references are renumbered only after all the ini
-        /// sections have moved, and the list is then rebuilt from the file.
+        /// packed from slot 1. Group, database and custom-menu references are renumbered only after
+        /// all the ini sections have moved, and the list is then rebuilt from the file.
         /// </summary>
         private void butSort_Click(object sender, EventArgs e)
         {

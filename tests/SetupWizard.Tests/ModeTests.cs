@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -78,7 +77,7 @@ namespace SetupWizard.Tests
                 list = wizard.Control<CheckedListBox>("chkListBoxSection");
                 // Selected, then ticked with the space key.
                 wizard.Do(() => list.SetSelected(1, true));
-                wizard.Do(() => typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new KeyPressEventArgs(' ') }));
+                wizard.Raise(list, "OnKeyPress", new KeyPressEventArgs(' '));
                 Assert.Equal(new[] { "Welcome", "Wizard Mode", "Custom Selection", "Paths (Emulators)", "Paths (Media)", "Verify Setup", "Thank You" }, Pages(wizard));
             });
             Assert.Equal("Paths", Wizard.Read("CONFIG/RalveRix.ini", "SetupWizard", "CustomArray"));

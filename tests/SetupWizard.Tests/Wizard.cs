@@ -145,10 +145,11 @@ namespace SetupWizard.Tests
         }
 
         /// <summary>
-        /// Raises a control's event as the user's action does, e.g. "OnClick".
+        /// Raises a control's event as the user's action does, e.g. "OnClick", or "OnKeyPress" with
+        /// its KeyPressEventArgs.
         /// </summary>
-        public void Raise(Control control, string method = "OnClick") =>
-            Do(() => control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(control, new object[] { EventArgs.Empty }));
+        public void Raise(Control control, string method = "OnClick", EventArgs args = null) =>
+            Do(() => control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { (args ?? EventArgs.Empty).GetType() }, null).Invoke(control, new object[] { args ?? EventArgs.Empty }));
 
         /// <summary>
         /// Adds lines to a file of the laid installation before the start, e.g. "[SetupWizard]", "WizardMode=1".
